@@ -1,0 +1,14 @@
+using UnityEngine;
+using Extend.AppAction;
+using UnityEngine.UI;
+
+/// <summary>
+/// Listener component with no per-frame behaviour.
+/// </summary>
+public class AppActionsListener : MonoBehaviour {
+	void Start () {
+	}
+
+	void Update () {
+	}
+}
