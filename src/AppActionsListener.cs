@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extend.AppAction;
 using UnityEngine.UI;
 
 /// <summary>

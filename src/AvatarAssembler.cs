@@ -33,12 +33,12 @@ public class AvatarAssembler : MonoBehaviour
     public List<AvatarPart> DefaultAvatarParts = new List<AvatarPart>();
 
     /// <summary>
-    /// Adds one reference for this bone and recurses into the children this loop visits.
+    /// Adds one reference for this bone and recurses into each of its children.
     /// </summary>
     private void IncreaseRefRecursive(Transform xform)
     {
         avatarInfo.IncreaseBoneRef(xform.gameObject);
-        for (int i = 1; i < xform.childCount; i++)
+        for (int i = 0; i < xform.childCount; i++)
         {
             IncreaseRefRecursive(xform.GetChild(i));
         }

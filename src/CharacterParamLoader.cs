@@ -6,9 +6,6 @@
  * that index. Each handler loads the chosen file into the shared ParameterCollector and then
  * switches screens. OnDisable removes the added items, so every enable starts from an empty list.
  */
-using DG.Tweening;
-using ProjectDarkHorse;
-using ProjectDarkHorse.CharacterCreation;
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
@@ -92,8 +89,9 @@ public class CharacterParamLoader : MonoBehaviour
             docs.Add(doc);
             files.Add(file);
             // The preview path comes from the file's position in the list, not from the number in
-            // its file name. For example, character0 and character5 get shot0 and shot1.
-            shotAll.Add(System.IO.Path.Combine(Application.persistentDataPath, "shot" + (docs.Count-1) + ".png"));
+            // its file name. For example, character0 and character5 get image0 and image1, the
+            // thumbnails the list reads.
+            shotAll.Add(System.IO.Path.Combine(Application.persistentDataPath, "image" + (docs.Count-1) + ".png"));
         }
         this.shotFiles = shotAll.ToArray();
         this.allCharDocs = docs.ToArray();
@@ -181,6 +179,7 @@ public class CharacterParamLoader : MonoBehaviour
                 // character started later is saved under the next free number.
                 ParamCollector.currentParamFile = System.IO.Path.Combine(Application.persistentDataPath, "character" + (maxIdx + 1) + ".chrxml");
                 ParamCollector.currentParamIndex = maxIdx + 1;
+                ParamCollector.currentShotFile = System.IO.Path.Combine(Application.persistentDataPath, "image" + i + ".png");
                 var mObj = Instantiate(newItemTemplate.gameObject);
                 mObj.name = ItemTemplate.gameObject.name + i;
                 (mObj.transform as RectTransform).SetParent(temp);

@@ -5,7 +5,6 @@
  * are used. CurrentWhole.currentWhole picks the hair table: 0 uses MaleHair and any other value
  * uses FemaleHair. Eye and clothing colours are the same for both values.
  */
-using DG.Tweening;
 using System;
 using System.Collections;
 using System.Collections.Generic;

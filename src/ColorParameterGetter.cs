@@ -1,6 +1,3 @@
-using ProjectDarkHorse;
-using ProjectDarkHorse.CharacterCreation;
-using ProjectDarkHorse.CharacterCreation.Styles;
 using UnityEngine;
 
 /// <summary>

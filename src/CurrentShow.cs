@@ -57,14 +57,13 @@ public class CurrentShow : MonoBehaviour {
 				// The swap is skipped while this child exists, and action stays raised so the
 				// check repeats each frame.
 				if(target2[0].transform.FindChild("ma035_pl_m_wst")==null){
-					for(int i=0;i<part1.Length;++i)
+					for(int i=0;i<part3.Length;++i)
 						assembler[0].SetAvatarPart (part3[i]);
 					action = 0;
 				}
 			}
 			if (showIndex == 0 && action == 1) { // change to P
-				// Likewise part4 must be at least as long as part2.
-				for(int i=0;i<part2.Length;++i)
+				for(int i=0;i<part4.Length;++i)
 					assembler[0].SetAvatarPart (part4[i]);
 				action = 0;
 			}

@@ -290,9 +290,9 @@ public class ParameterCollector : MonoBehaviour
             if(set.SetType == param.AvatarPart)
             {
                 Debug.Log("index:  " + index);
-                // Only index 0 of a set list is applied here, and its entries with no prefab take
-                // that part off the avatar.
-                if (index < 1)
+                // The chosen set is applied when it is in the list, and its entries with no prefab
+                // take that part off the avatar.
+                if (index < set.SetList.Length)
                 {
                     foreach (var pair in set.SetList[(int)index].Parts)
                     {  
@@ -733,7 +733,7 @@ public class ParameterCollector : MonoBehaviour
             string pnew = path + "/" + e.EffectorAsset.Name;
             if (e.LeafController && e.WeightAdjustable)
                 SetParam(pnew, e.Weight);
-            if (e.Type == FaceCustomizer.Effector.EffectorType.Branch)
+            if (e.Type == FaceCustomizer.EffectorType.Group)
                 AddDefaultFaceWeights(e, pnew);
         }
     }

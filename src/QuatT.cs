@@ -25,9 +25,9 @@ public struct QuatT
 	{
 		get
 		{
-			// Negating t inverts only when q is identity; otherwise the offset would also need
-			// rotating.
-			return new QuatT(Quaternion.Inverse(q), -t);
+			// The translation is undone in the inverse rotation's frame.
+			Quaternion qi = Quaternion.Inverse(q);
+			return new QuatT(qi, qi * -t);
 		}
 	}
 

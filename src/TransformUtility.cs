@@ -28,7 +28,7 @@ public class TransformUtility
                 return child;
 
             }
-            var t = FindTransformByName(child, name);
+            var t = FindTransformByName(child, name, ignoreCase);
             if (t != null)
             {
                 return t;
