@@ -343,6 +343,9 @@ public class AvatarAssembler : MonoBehaviour
             helmetType = helmet.asset.HelmetType;
         }
 
+        // A type beyond HairPrefabs shows variant 0, as SetAvatarPart picks it.
+        if (helmetType >= partInfo.asset.HairPrefabs.Length)
+            helmetType = 0;
         if (helmetType != partInfo.HairSubType)
         {
             // The info is read after removal, so its asset is still available for re-adding.
