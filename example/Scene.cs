@@ -19,9 +19,12 @@ public class Scene
 
     public GameObject Root, Assets;
     public ParameterCollector Collector;
-    public AvatarAssembler Male, Female;
-    public AvatarPartList MaleParts, FemaleParts;
-    public TattooList MaleTattoos, FemaleTattoos;
+    public AvatarAssembler Male { get { return Collector.MaleAvatar; } }
+    public AvatarAssembler Female { get { return Collector.FemaleAvatar; } }
+    public AvatarPartList MaleParts { get { return Collector.AvatarPartList_Male; } }
+    public AvatarPartList FemaleParts { get { return Collector.AvatarPartList_Female; } }
+    public TattooList MaleTattoos { get { return Collector.TattooList_Male; } }
+    public TattooList FemaleTattoos { get { return Collector.TattooList_Female; } }
     public RectTransform Canvas;
     public GameObject ListScreen, EditScreen, ConfirmScreen, SharePanel;
     public CharacterParamLoader Loader;
@@ -149,7 +152,8 @@ public class Scene
         return profile;
     }
 
-    AssemblerAndLists Avatar(AvatarGender gender, FXLObject profile)
+    /// <summary>Builds the gender's avatar, part lists and tattoos, and hands them to the collector.</summary>
+    void Avatar(AvatarGender gender, FXLObject profile)
     {
         string g = gender == AvatarGender.Male ? "m" : "f";
         var avatar = Make(gender.ToString(), Root.transform);
@@ -204,15 +208,20 @@ public class Scene
             if (i > 0) t.Diffuse = new Texture2D(4, 4);
             tattoos.Tattoos[i] = t;
         }
-        return new AssemblerAndLists { Assembler = assembler, Face = face, Parts = list, Tattoos = tattoos };
-    }
-
-    struct AssemblerAndLists
-    {
-        public AvatarAssembler Assembler;
-        public FaceCustomizer Face;
-        public AvatarPartList Parts;
-        public TattooList Tattoos;
+        if (gender == AvatarGender.Male)
+        {
+            Collector.MaleAvatar = assembler;
+            Collector.MaleCustomizer = face;
+            Collector.AvatarPartList_Male = list;
+            Collector.TattooList_Male = tattoos;
+        }
+        else
+        {
+            Collector.FemaleAvatar = assembler;
+            Collector.FemaleCustomizer = face;
+            Collector.AvatarPartList_Female = list;
+            Collector.TattooList_Female = tattoos;
+        }
     }
 
     static AvatarPartList_Part PartList(string name, AvatarPart[] parts)
@@ -251,24 +260,10 @@ public class Scene
         s.Assets = Make("Assets", s.Root.transform);
         s.Assets.SetActive(false);
 
-        var profile = Profile();
-        var male = s.Avatar(AvatarGender.Male, profile);
-        var female = s.Avatar(AvatarGender.Female, profile);
-        s.Male = male.Assembler;
-        s.Female = female.Assembler;
-        s.MaleParts = male.Parts;
-        s.FemaleParts = female.Parts;
-        s.MaleTattoos = male.Tattoos;
-        s.FemaleTattoos = female.Tattoos;
         var c = s.Collector = Make("ParameterCollector", s.Root.transform).AddComponent<ParameterCollector>();
-        c.MaleAvatar = male.Assembler;
-        c.FemaleAvatar = female.Assembler;
-        c.MaleCustomizer = male.Face;
-        c.FemaleCustomizer = female.Face;
-        c.AvatarPartList_Male = male.Parts;
-        c.AvatarPartList_Female = female.Parts;
-        c.TattooList_Male = male.Tattoos;
-        c.TattooList_Female = female.Tattoos;
+        var profile = Profile();
+        s.Avatar(AvatarGender.Male, profile);
+        s.Avatar(AvatarGender.Female, profile);
 
         var canvas = Ui("Canvas", s.Root.transform, Screen.width, Screen.height);
         s.Canvas = (RectTransform)canvas.transform;

@@ -392,24 +392,21 @@ namespace UnityEngine
         }
         public Color Evaluate(float time)
         {
-            var c = colorKeys[colorKeys.Length - 1].color;
-            for (int i = 0; i < colorKeys.Length; i++)
-                if (time <= colorKeys[i].time)
-                {
-                    c = i == 0 ? colorKeys[0].color : Color.Lerp(colorKeys[i - 1].color, colorKeys[i].color,
-                        (time - colorKeys[i - 1].time) / (colorKeys[i].time - colorKeys[i - 1].time));
-                    break;
-                }
-            float a = alphaKeys[alphaKeys.Length - 1].alpha;
-            for (int i = 0; i < alphaKeys.Length; i++)
-                if (time <= alphaKeys[i].time)
-                {
-                    a = i == 0 ? alphaKeys[0].alpha : Mathf.Lerp(alphaKeys[i - 1].alpha, alphaKeys[i].alpha,
-                        (time - alphaKeys[i - 1].time) / (alphaKeys[i].time - alphaKeys[i - 1].time));
-                    break;
-                }
-            c.a = a;
+            int ci, ai;
+            float ct = Between(time, colorKeys.Length, k => colorKeys[k].time, out ci);
+            float at = Between(time, alphaKeys.Length, k => alphaKeys[k].time, out ai);
+            var c = Color.Lerp(colorKeys[Math.Max(ci - 1, 0)].color, colorKeys[ci].color, ct);
+            c.a = Mathf.Lerp(alphaKeys[Math.Max(ai - 1, 0)].alpha, alphaKeys[ai].alpha, at);
             return c;
+        }
+        /// <summary>Finds the first key at or after time, i, and how far time lies from key i - 1 to it.</summary>
+        static float Between(float time, int count, Func<int, float> timeAt, out int i)
+        {
+            for (i = 0; i < count; i++)
+                if (time <= timeAt(i))
+                    return i == 0 ? 1 : (time - timeAt(i - 1)) / (timeAt(i) - timeAt(i - 1));
+            i = count - 1;
+            return 1;
         }
     }
 
