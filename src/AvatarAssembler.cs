@@ -94,14 +94,15 @@ public class AvatarAssembler : MonoBehaviour
     {
         if (partInfo != null)
         {
+            HashSet<GameObject> released = new HashSet<GameObject>();
             foreach (GameObject go in partInfo.gameObjects)
             {
                 SkinnedMeshRenderer renderer = (SkinnedMeshRenderer)go.GetComponent<SkinnedMeshRenderer>();
                 foreach (Transform bone in renderer.bones)
                 {
                     // Bones outside the count table were never appended, so they must not be
-                    // decremented.
-                    if (!avatarInfo.ContainsBone(bone.gameObject))
+                    // decremented; a part drops its count on a bone once, as it added it once.
+                    if (!avatarInfo.ContainsBone(bone.gameObject) || !released.Add(bone.gameObject))
                         continue;
                     avatarInfo.DecreaseBoneRef(bone.gameObject);
                 }
@@ -226,6 +227,8 @@ public class AvatarAssembler : MonoBehaviour
         List<GameObject> gameObjects = new List<GameObject>();
         List<SkinnedMeshRenderer> renderers = new List<SkinnedMeshRenderer>();
         List<Material[]> materials = new List<Material[]>();
+        // Bones that other parts appended; this part counts each one it uses once.
+        HashSet<GameObject> appendedByOthers = new HashSet<GameObject>(avatarInfo.BoneRefCounts_Key);
 
         foreach (SkinnedMeshRenderer smr in skinnedMeshRenderArray)
         {
@@ -239,6 +242,8 @@ public class AvatarAssembler : MonoBehaviour
                     Debug.LogFormat("Bone not found: {0}. Will be added", bone.gameObject.name);
                     found = AppendBone(bone, this.transform);
                 }
+                else if (appendedByOthers.Remove(found.gameObject))
+                    avatarInfo.IncreaseBoneRef(found.gameObject);
                 newBones.Add(found);
             }
             // The root bone is looked up after its bones have been appended, so it can be found by

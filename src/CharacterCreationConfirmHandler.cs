@@ -92,7 +92,7 @@ public class CharacterCreationConfirmHandler : MonoBehaviour
 		// The capture is written later in the frame, not at once.
 		Application.CaptureScreenshot (ParamCollector.currentShotFile);
 		
-      ParamCollector.SetParam("/Name","mhol");
+      ParamCollector.SetParam("/Name", ValidateName(NameInputField.text) ? NameInputField.text : "mhol");
       ParamCollector.SaveToFile(ParamCollector.currentParamFile);
         
 

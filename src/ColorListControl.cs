@@ -113,12 +113,16 @@ public class ColorListControl : MonoBehaviour
     }
     /// <summary>
     /// Each branch clones ItemTemplate under the template's own parent, once per colour. It resets
-    /// the clone's scale to 1 and wires the clone's Toggle to onToggleSelected. One call adds a
-    /// swatch for every colour in each table whose name test matches.
+    /// the clone's scale to 1 and wires the clone's Toggle to onToggleSelected. One call removes the
+    /// swatches an earlier call added and adds a swatch for every colour in each table whose name
+    /// test matches.
     /// </summary>
     void UpdateItem()
     {
         Transform temp = ItemTemplate.transform.parent;
+        for (int i = 0; i < temp.childCount; i++)
+            if (temp.GetChild(i).name == ItemTemplate.gameObject.name + 11)
+                Destroy(temp.GetChild(i).gameObject);
         if (CurrentWhole.currentWhole == 0)
         {
             // Eye colours are chosen by the grandparent's name.

@@ -738,8 +738,8 @@ public class ParameterCollector : MonoBehaviour
         }
     }
     /// <summary>
-    /// Sets every default through SetParam so the model shows them. The face weights come from the
-    /// customizer's current effector weights.
+    /// Sets every default through SetParam so the model shows them. The face weights are the FXL
+    /// profile's default weights, restored on the customizer's effectors first.
     /// </summary>
     void SetupDefaultValues(bool setupGender)
     {
@@ -747,6 +747,7 @@ public class ParameterCollector : MonoBehaviour
             SetParam("/Gender", AvatarGender.Unknown);
 
         Customizer.Initialize();
+        Customizer.RootEffector.ResetWeight();
         AddDefaultFaceWeights(Customizer.RootEffector, "/Face");
 
         SetParam("/Skin/Melanin", 0f);

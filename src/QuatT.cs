@@ -58,8 +58,8 @@ public struct QuatT
 	//组合旋转(返回值先旋转q后旋转p，可连续多次。最后进行平移），返回实例对象储存数据而非地址。
 	public static QuatT operator *(QuatT q, QuatT p)
 	{
-		// Composes with q applied last: p's translation is rotated by q and then q's is added.
-		return new QuatT(p.q * q.q, q.q * p.t + q.t);
+		// Composes with q applied first: q's translation is rotated by p and then p's is added.
+		return new QuatT(p.q * q.q, p.q * q.t + p.t);
 	}
 
 	//变换(先旋转，后平移）。

@@ -60,6 +60,28 @@ public class AvatarAssemblyTests : SceneTest
         Assert.True(avatar.avatarInfo.ContainsBone(Bone("Hair_R").gameObject));
     }
 
+    int Count(string bone) => avatar.avatarInfo.BoneRefCounts_Val[avatar.avatarInfo.BoneRefCounts_Key.IndexOf(Bone(bone).gameObject)];
+
+    [Fact]
+    public void MendedBoneCountsKeepABoneThatAnotherWornPartUses()
+    {
+        Setup();
+        var arm = scene.Part(AvatarGender.Male, "arm", scene.Prefab("arm", new[] { "DALRAZO/MHFSkin_G" }, "Shared", "OnlyA"));
+        var legPrefab = scene.Prefab("leg", new[] { "DALRAZO/MHFSkin_G" }, "Shared", "OnlyB");
+        Object.Instantiate(legPrefab.transform.Find("leg_mesh").gameObject).transform.parent = legPrefab.transform;
+        avatar.SetAvatarPart(arm);
+        avatar.SetAvatarPart(scene.Part(AvatarGender.Male, "leg", legPrefab));
+        Assert.Equal(new[] { 2, 1, 1 }, new[] { Count("Shared"), Count("OnlyA"), Count("OnlyB") });
+
+        avatar.RemoveAvatarPart("leg");
+        Assert.Null(Bone("OnlyB"));
+        Assert.Equal(new[] { 1, 1 }, new[] { Count("Shared"), Count("OnlyA") });
+        avatar.RemoveAvatarPart("arm");
+        Assert.Null(Bone("Shared"));
+        Assert.Empty(avatar.avatarInfo.BoneRefCounts_Key);
+        Assert.Empty(Errors);
+    }
+
     [Fact]
     public void HairFollowsTheHatsHelmetType()
     {

@@ -92,13 +92,18 @@ public class CharacterFlowTests : SceneTest
         scene.ConfirmScreen.SetActive(true);
         Assert.Equal("Ann", scene.Confirm.NameInputField.text);
 
+        scene.Confirm.NameInputField.text = "Bianca";
         scene.Confirm.completeBtn.onClick.Invoke();
         Assert.False(scene.EditScreen.activeSelf);
         Assert.False(File.Exists(c.currentShotFile));
         var saved = File.ReadAllText(Path.Combine(Folder, "character0.chrxml"));
         Assert.Contains("<Param name=\"/Hair/HairIndex\" value=\"1\" />", saved);
+        Assert.Contains("<Param name=\"/Name\" value=\"Bianca\" />", saved);
         Host.Frame();
         Assert.True(File.Exists(Path.Combine(Folder, "image0.png")));
+        scene.Confirm.NameInputField.text = "";
+        scene.Confirm.OnNameConfirmed();
+        Assert.Contains("<Param name=\"/Name\" value=\"mhol\" />", File.ReadAllText(c.currentParamFile));
         Assert.Empty(Errors);
     }
 

@@ -62,15 +62,16 @@ public class ColorTests : SceneTest
     }
 
     [Fact]
-    public void HairSwatchesFollowTheBodyTypeAndUnderwearSwatchesUseTheClothesColours()
+    public void HairSwatchesAreRebuiltForTheOtherBodyTypeAndUnderwearSwatchesUseTheClothesColours()
     {
         CurrentWhole.currentWhole = 0;
         var hair = Swatches("Screen_HairStyle", "hairColorPicker");
         Assert.Equal(new Color(0.42352942f, 0.25490198f, 0.4392157f), Tints(hair)[0]);
-        Object.DestroyImmediate(hair);
-        CurrentWhole.currentWhole = 1;
-        hair = Swatches("Screen_HairStyle", "hairColorPicker");
+        new GameObject("Gender").AddComponent<GenderParamHandler>().SetGenderFemale(false);
+        Host.Frame();
+        Assert.Equal(7, Tints(hair).Length);
         Assert.Equal(new Color(0.3529412f, 0.25490198f, 0.3372549f), Tints(hair)[0]);
+        Assert.True(hair.ItemTemplate);
         Object.DestroyImmediate(hair);
         var underwear = Swatches("Screen_Underwear", "underwearColorPicker");
         Assert.Equal(new Color(0.7254902f, 0.3019608f, 0.3529412f), Tints(underwear)[2]);

@@ -79,6 +79,24 @@ public class ParameterCollectorTests : SceneTest
     }
 
     [Fact]
+    public void MendedResetReturnsTheFaceToTheProfileDefaults()
+    {
+        var scene = Build();
+        var c = scene.Collector;
+        c.SetParam("/Gender", AvatarGender.Male);
+        var brow = TransformUtility.FindTransformByName(scene.Male.transform, "Brow_L");
+        c.SetParam("/Face/Brow/mei_nei_shangxia", 0.5f);
+        Host.Frame();
+        Assert.NotEqual(Vector3.zero, brow.localPosition);
+
+        c.ResetParams();
+        Host.Frame();
+        Assert.Equal(0f, c.GetParam("/Face/Brow/mei_nei_shangxia"));
+        Assert.Equal(Vector3.zero, brow.localPosition);
+        Assert.Empty(Errors);
+    }
+
+    [Fact]
     public void TriggersReapplyDependantsOnTheNewParts()
     {
         var scene = Female();

@@ -29,7 +29,7 @@ public class UtilityTests : SceneTest
         Near(p * (Quaternion.Euler(0, 0, 90) * v), (p * Quaternion.Euler(0, 0, 90)) * v);
         var composed = p * m;
         Assert.True(m.q * p.q == composed.q);
-        Near(p * new Vector3(0, 0, 5), composed.t);
+        Near(m * (p * v), composed * v);
     }
 
     [Fact]
