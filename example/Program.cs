@@ -52,6 +52,13 @@ public static class Program
             string saved = scene.Collector.currentParamFile;
             Console.WriteLine("  saved " + Path.GetFileName(saved) + " with /Name \"" + scene.Collector.GetParam("/Name")
                 + "\", capture " + Path.GetFileName(scene.Collector.currentShotFile) + (File.Exists(scene.Collector.currentShotFile) ? "" : " (missing)"));
+            var confirm = scene.Confirm;
+            Console.WriteLine("  buttons shown: " + string.Join(", ", new[] { confirm.completeBtn, confirm.uploadBtn, confirm.shareBtn, confirm.logoutBtn, confirm.closeWebViewBtn }
+                .Where(b => b.gameObject.activeSelf).Select(b => b.name)));
+            confirm.shareBtn.onClick.Invoke();
+            scene.SharePanel.transform.Find("Target2").GetComponent<Button>().onClick.Invoke();
+            Host.Frame();
+            Console.WriteLine("Share: Target2 tapped, update_share = " + UpdateTarget.update_share + ", panel open: " + scene.SharePanel.activeSelf);
             scene.ConfirmScreen.SetActive(false);
             scene.ListScreen.SetActive(true);
             Host.Frames(5);

@@ -299,6 +299,13 @@ public class Scene
         s.Extend.ParamCollector = c;
         s.Extend.webView = s.WebView;
         s.Extend.sharePanel = s.SharePanel;
+        for (int t = 1; t <= 2; t++)
+        {
+            var target = Button("Target" + t, s.SharePanel.transform, null).gameObject.AddComponent<TargetShare>();
+            target.target = t;
+            target.em = s.Extend;
+            target.GetComponent<Button>().onClick.AddListener(target.share);
+        }
 
         s.ConfirmScreen = Ui("Screen_Confirm", s.Canvas, Screen.width, Screen.height);
         s.ConfirmScreen.SetActive(false);
@@ -308,6 +315,7 @@ public class Scene
         confirm.NextScreen = s.EditScreen;
         confirm.NameInputField = Widget<InputField>("NameInput", s.ConfirmScreen.transform, 200, 40);
         confirm.completeBtn = Button("Complete", s.ConfirmScreen.transform, confirm.OnNameConfirmed);
+        confirm.completeBtn.onClick.AddListener(confirm.onCompleteSave);
         confirm.uploadBtn = Button("Upload", s.ConfirmScreen.transform, s.Extend.uploadClick);
         confirm.shareBtn = Button("Share", s.ConfirmScreen.transform, () => s.SharePanel.SetActive(true));
         confirm.logoutBtn = Button("Logout", s.ConfirmScreen.transform, confirm.onLogout);

@@ -86,6 +86,14 @@ namespace UnityEngine
             m_Active = value;
             Host.Refresh(this);
         }
+        /// <summary>Calls the named method, private ones too, on each behaviour of this object.</summary>
+        public void SendMessage(string methodName)
+        {
+            bool received = false;
+            foreach (var c in components.ToArray())
+                if (c is MonoBehaviour b && !b.destroyed) received |= Host.Send(b, methodName);
+            if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -439,12 +447,13 @@ namespace UnityEngine
             if (routine.Current is WaitForEndOfFrame) endOfFrame.Add(kv); else nextFrame.Add(kv);
         }
 
-        internal static void Send(MonoBehaviour b, string message)
+        internal static bool Send(MonoBehaviour b, string message)
         {
             var m = FindMessage(b.GetType(), message);
-            if (m == null) return;
+            if (m == null) return false;
             try { m.Invoke(b, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            return true;
         }
         static MethodInfo FindMessage(Type type, string message)
         {

@@ -123,7 +123,7 @@ public class CharacterFlowTests : SceneTest
         scene.ConfirmScreen.SetActive(true);
         Assert.False(ui.logoutBtn.gameObject.activeSelf);
 
-        ui.onCompleteSave();
+        ui.completeBtn.onClick.Invoke();
         Assert.True(ui.uploadBtn.gameObject.activeSelf);
         Assert.True(ui.shareBtn.gameObject.activeSelf);
         Assert.False(ui.completeBtn.gameObject.activeSelf);
@@ -181,13 +181,10 @@ public class CharacterFlowTests : SceneTest
     {
         var scene = Build();
         UpdateTarget.update_share = 0;
-        var share = Scene.Make("Share", scene.SharePanel.transform).AddComponent<TargetShare>();
-        share.em = scene.Extend;
-        share.target = 2;
         scene.Confirm.shareBtn.onClick.Invoke();
         Assert.True(scene.SharePanel.activeSelf);
 
-        share.share();
+        scene.SharePanel.transform.Find("Target2").GetComponent<Button>().onClick.Invoke();
 
         Assert.Equal(2, UpdateTarget.update_share);
         Assert.False(scene.SharePanel.activeSelf);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -189,7 +188,7 @@ public class ScreenTests : SceneTest
         {
             var photo = Scene.Make("PhotoButton", null).AddComponent<Takephoto>();
             Host.Frame();
-            typeof(Takephoto).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(photo, null);
+            photo.gameObject.SendMessage("OnClick");
             Host.Frame();
             file = album + "/" + File.ReadAllLines(Path.Combine(Folder, "test.txt")).Single();
             var texture = new Texture2D(1, 1);
