@@ -357,7 +357,7 @@ public class Scene
         data.position = item.transform.position;
         var hits = new List<RaycastResult>();
         Object.FindObjectOfType<GraphicRaycaster>().Raycast(data, hits);
-        data.pointerPressRaycast = hits.Count > 0 ? hits[hits.Count - 1] : new RaycastResult();
+        data.pointerPressRaycast = data.pointerCurrentRaycast = hits.Count > 0 ? hits[hits.Count - 1] : new RaycastResult();
         scroll.OnPointerDown(data);
         scroll.OnPointerUp(data);
     }

@@ -51,7 +51,8 @@ public class AvatarAssembler : MonoBehaviour
     private Transform AppendBone(Transform boneToAdd, Transform root)
     {
         // Bones are matched by name only, so two bones with one name count as the same bone.
-        Transform head = TransformUtility.FindTransformByName(root, boneToAdd.parent.gameObject.name);
+        // A bone with no parent finds no head.
+        Transform head = boneToAdd.parent == null ? null : TransformUtility.FindTransformByName(root, boneToAdd.parent.gameObject.name);
         if (head == null)
         {
             if (boneToAdd.parent == null)
@@ -101,8 +102,9 @@ public class AvatarAssembler : MonoBehaviour
                 foreach (Transform bone in renderer.bones)
                 {
                     // Bones outside the count table were never appended, so they must not be
-                    // decremented; a part drops its count on a bone once, as it added it once.
-                    if (!avatarInfo.ContainsBone(bone.gameObject) || !released.Add(bone.gameObject))
+                    // decremented; a part drops its count on a bone once, as it added it once. A
+                    // bone that could not be appended is null.
+                    if (bone == null || !avatarInfo.ContainsBone(bone.gameObject) || !released.Add(bone.gameObject))
                         continue;
                     avatarInfo.DecreaseBoneRef(bone.gameObject);
                 }
@@ -261,7 +263,7 @@ public class AvatarAssembler : MonoBehaviour
             Material[] mats = smr.sharedMaterials;
             foreach (Material mat in mats) {
                 if (mat == null)
-                    break;
+                    continue;
                 // Materials are shared, so these keywords change every renderer that uses the same
                 // material.
                 mat.DisableKeyword("SHADING_QUALITY_LOW");

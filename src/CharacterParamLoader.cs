@@ -212,7 +212,8 @@ public class CharacterParamLoader : MonoBehaviour
                     System.IO.Directory.CreateDirectory(strpath);
                 }
                 strpath = strpath + "/" + filePath;
-                Texture2D texture = LoadPNG(strpath);
+                // A missing thumbnail gives a blank one.
+                Texture2D texture = LoadPNG(strpath) ?? new Texture2D(2, 2);
                 // Crops a centred square. For a 200×100 texture, width is 100 and x is 100, halved
                 // to 50, so the square runs from x 50 to 150.
                 int width = Mathf.Min(texture.width, texture.height);
@@ -240,7 +241,7 @@ public class CharacterParamLoader : MonoBehaviour
 
                 //这里只针对创建预览图
                 string shotFile = shotFiles[idx];
-                loadLocalImage(shotFile, image);
+                StartCoroutine(loadLocalImage(shotFile, image));
 
                 // The layout row is built and wired with a click handler but kept inactive, as is
                 // its preview image. The scroll items are what the player actually sees.

@@ -1,6 +1,7 @@
 /*
  * Fills a swatch list with colour toggles and raises onColorChanged with the colour of the toggle
  * that is on. A static flag, set in Start and read in Update, triggers one build of the swatches.
+ * Every list builds on it; LateUpdate clears it after all lists have read it.
  * The grandparent or great-grandparent object's name decides whether eye, hair or clothing colours
  * are used. CurrentWhole.currentWhole picks the hair table: 0 uses MaleHair and any other value
  * uses FemaleHair. Eye and clothing colours are the same for both values.
@@ -23,8 +24,8 @@ public class ColorListControl : MonoBehaviour
 
 
     /// <summary>
-    /// Shared by every ColorListControl. Any Start sets it to 1, and the first Update to see 1
-    /// builds its swatches and sets it back to 0.
+    /// Shared by every ColorListControl. Any Start sets it to 1, every Update that sees 1 builds
+    /// its swatches, and LateUpdate sets it back to 0.
     /// </summary>
     public static int update = 0;
 
@@ -108,8 +109,11 @@ public class ColorListControl : MonoBehaviour
         if (update == 1)
         {
             UpdateItem();
-            update = 0;
         }
+    }
+    void LateUpdate()
+    {
+        update = 0;
     }
     /// <summary>
     /// Each branch clones ItemTemplate under the template's own parent, once per colour. It resets

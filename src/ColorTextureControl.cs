@@ -41,6 +41,7 @@ public class ColorTextureControl : Selectable, IPointerDownHandler, IPointerUpHa
 	}
 	public override void OnPointerExit(PointerEventData eventData)
 	{
+		base.OnPointerExit (eventData);
 		Debug.Log (eventData.position+"\t11111");
 		// Leaving the control only keeps dragging alive if the first touch is still moving;
 		// without touches, dragging is left unchanged.
@@ -90,7 +91,9 @@ public class ColorTextureControl : Selectable, IPointerDownHandler, IPointerUpHa
 			// Touch position is scaled from the image rect to texture pixels; for example x=150 in
 			// a 300-wide rect over a 512-wide texture reads column 256.
 			int pointRow = Mathf.FloorToInt(posInImage.x/colorImage.rectTransform.rect.width * sourceTex.width);
-			int pointLine = Mathf.FloorToInt(posInImage.y/colorImage.rectTransform.rect.height * sourceTex.height);
+			// Above the rect the row is held at the texture's top; the branch below then reads a
+			// fixed row.
+			int pointLine = Mathf.Min(Mathf.FloorToInt(posInImage.y/colorImage.rectTransform.rect.height * sourceTex.height), sourceTex.height - 1);
 			Color[] colors = sourceTex.GetPixels(pointRow, pointLine, 1, 1);
 			icon.color = colors[0];
 			// When the touch is above the rect height, the colour is taken from a fixed row

@@ -157,9 +157,8 @@ public class FaceCustomizer : MonoBehaviour
 			for (var i = 0; i < r.SubEffectors.Length; ++i)
 			{
 				r.SubEffectors[i] = CreateEffector(fxlEff.Controllers[i].Effector, isBoneControls);
-				// Reads EffectorAsset.Type, which throws if a controller has a null effector
-				// asset.
-				if (r.SubEffectors[i].EffectorAsset.Type != "bone")
+				// A controller with no effector asset is an empty slot and does not count.
+				if (r.SubEffectors[i].EffectorAsset != null && r.SubEffectors[i].EffectorAsset.Type != "bone")
 					leafController = false;
 			}
 			r.LeafController = leafController;
@@ -206,7 +205,7 @@ public class FaceCustomizer : MonoBehaviour
 	void AccumulateWeights(float curWeight, Effector eff)
 	{
 		//Group：权重乘以当前权重后传给子Effector
-		if (eff.Type == EffectorType.Group)
+		if (eff.Type == EffectorType.Group && eff.SubEffectors != null)
 		{
 			var subWeight = eff.Weight * curWeight;
 
@@ -268,12 +267,11 @@ public class FaceCustomizer : MonoBehaviour
 			p.z = t;
 
 			//坐标变换
-			if (be.CoordsysTransform != null)
+			// A bone missing from the model has no offset entry, so it is not converted.
+			if (be.CoordsysTransform != null && be.BoneTransform != null)
 			{
 				//local to world to local
 				p = be.CoordsysTransform.localToWorldMatrix.MultiplyVector(p);
-				// Uses BoneTransform even when the offset entry was dropped, so a coordinate bone
-				// paired with a missing bone throws here.
 				p = be.BoneTransform.worldToLocalMatrix.MultiplyVector(p);
 			}
 			//目标四元数 = 最终旋转变化量Q * 原始缓冲四元数BQ
@@ -314,7 +312,7 @@ public class FaceCustomizer : MonoBehaviour
 			// Throws if a path continues below a bone effector, whose SubEffectors is null.
 			foreach (var cur in eff.SubEffectors)
 			{
-				if (cur.EffectorAsset.Name == name)
+				if (cur.EffectorAsset != null && cur.EffectorAsset.Name == name)
 				{
 					eff = cur;
 					found = true;

@@ -64,7 +64,8 @@ public class FaceWeightSwitcher : MonoBehaviour
 					return;
 				}
 
-				WeightSlider.value = (float)ParamCollector.GetParam("/Face" + path);
+				// Chin weights are stored halved, so the slider shows them doubled.
+				WeightSlider.value = (float)ParamCollector.GetParam("/Face" + path) * (path.Equals("/Other/ChinPos") || path.Equals("/Other/ChinHeight") ? 2 : 1);
 
 				ignoreToggle = true;
 			}

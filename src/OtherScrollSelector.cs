@@ -301,6 +301,9 @@ public class OtherScrollSelector : Selectable, IPointerDownHandler, IPointerUpHa
 
   void UpdateDraggingItemLayout()
   {
+    if (SelectedIndex == -1)
+      return;
+
     // Half of the selected item plus half the padding is the distance from its centre to the
     // boundary with a neighbour.
     var width = (itemWidths[SelectedIndex] + ItemPadding) / 2;

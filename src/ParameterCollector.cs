@@ -730,6 +730,9 @@ public class ParameterCollector : MonoBehaviour
     {
         foreach (var e in eff.SubEffectors)
         {
+            // An empty controller slot has no name and no weight.
+            if (e.EffectorAsset == null)
+                continue;
             string pnew = path + "/" + e.EffectorAsset.Name;
             if (e.LeafController && e.WeightAdjustable)
                 SetParam(pnew, e.Weight);

@@ -128,8 +128,10 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
             }
         }
 
-        // Not confirmed here; confirmation happens once, in OnEndDrag.
-        SelectIndex(res, false);
+        // Not confirmed here; confirmation happens once, in OnEndDrag. Only a new nearest item is
+        // reported.
+        if (res != SelectedIndex)
+            SelectIndex(res, false);
     }
 
     private bool dragging = false;
@@ -258,9 +260,10 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
             // Compares the name of the hit object's grandparent with "ItemSample0" through
             // "ItemSample9" and returns the number that matches. This expects items to carry those
             // names and the hit object to sit two levels below its item; anything else returns -1.
-            GameObject Temp = Data.pointerPressRaycast.gameObject;
+            // The current raycast is the press on pointer down and the release on pointer up.
+            GameObject Temp = Data.pointerCurrentRaycast.gameObject;
 
-            if (Temp != null)
+            if (Temp != null && Temp.transform.parent != null && Temp.transform.parent.parent != null)
             {
                 for (int i = 0; i < maxCount; i++)
                 {
@@ -396,7 +399,8 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
         // During a drag the row moves only within half of the selected item's width plus padding,
         // and cubing the offset makes small moves resist. Example: width 120 and padding 8 give a
         // limit of 64. A currentCenter of 136 sits 0.5 of that limit from center 168, which cubes
-        // to 0.125, so the row is drawn at 168 - 8 = 160.
+        // to 0.125, so the row is drawn at 168 - 8 = 160. With no selection there is no row.
+        if (SelectedIndex == -1) return;
         float maxDistance = (itemWidths[SelectedIndex] + ItemPadding) / 2.0f;
         float distance = (itemCenters[SelectedIndex] - currentCenter) / maxDistance;
 

@@ -287,6 +287,8 @@ public class SimpleCharacterRotator : MonoBehaviour
             // Zeroing t1 makes the next touch-down's gap to t1 equal to the time since startup, so
             // a pinch normally breaks a pending double tap.
             t1 = 0;
+            // A finger left on screen after the pinch needs a fresh Began to rotate.
+            bIsSingleBegin = false;
             if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
             {
                 // When either finger begins, the current spread becomes the baseline for the

@@ -42,14 +42,15 @@ public class Takephoto : MonoBehaviour {
 		byte[] bytes = texture.EncodeToPNG ();	
 		texture.Compress (true);
 		texture.Apply ();
+		Destroy (texture);
 		
 		//图片名称
 		DateTime time = new DateTime();
 		time = System.DateTime.Now;
 		
-		// Builds the name from the day, hour, minute and second without padding; for example, day
-		// 5 at 14:03:09 gives image51439.png.
-		string filename=string.Format("image{0}{1}{2}{3}.png", time.Day, time.Hour, time.Minute,time.Second);  
+		// Builds the name from the day, hour, minute and second, two digits each; for example, day
+		// 5 at 14:03:09 gives image05140309.png.
+		string filename=string.Format("image{0:00}{1:00}{2:00}{3:00}.png", time.Day, time.Hour, time.Minute,time.Second);  
 		
 		//创建可读写model 的文件
 		FileInfo ft = new FileInfo (filepath);	
@@ -73,7 +74,7 @@ public class Takephoto : MonoBehaviour {
 		
 		
 		// On Android the photo folder is created if absent, and Path_save becomes that folder plus
-		// the file name.
+		// the file name; elsewhere the photo goes to persistentDataPath beside its name log.
 		if (Application.platform == RuntimePlatform.Android) {
 			//sdcard路径
 			destination = @"/mnt/sdcard/DCIM/ARphoto";
@@ -83,6 +84,8 @@ public class Takephoto : MonoBehaviour {
 			}
 			destination = destination + "/" + filename;
 			Path_save = destination;
+		} else {
+			Path_save = Application.persistentDataPath + "/" + filename;
 		}
 		
 		//存储到Path_save路径下

@@ -1,6 +1,7 @@
 /*
- * Polls UpdateTarget.update_gender each frame and, when it is 1, resyncs the underwear selection
- * and clears the flag. UpdateItem uses CurrentWhole.currentWhole to choose target[0] or target[1],
+ * Polls UpdateTarget.update_gender each frame and, when it is 1, resyncs the underwear selection;
+ * the flag is cleared in LateUpdate, after every UpdateUnderwear has read it. UpdateItem uses
+ * CurrentWhole.currentWhole to choose target[0] or target[1],
  * then picks scroll index 0 or 1 by whether a named child exists there. It shows this object's
  * Selected or Unselected child to match and sets UpdateTarget.update_underwear to 1.
  */
@@ -22,13 +23,16 @@ public class UpdateUnderwear : MonoBehaviour {
     void Update()
     {
 
-        // Clearing the flag after handling makes each signal run UpdateItem once.
+        // Clearing the flag in LateUpdate makes each signal run UpdateItem once in every component.
         if (UpdateTarget.update_gender == 1)
         {
             UpdateItem();
-            UpdateTarget.update_gender = 0;
         }
     }   
+    void LateUpdate()
+    {
+        UpdateTarget.update_gender = 0;
+    }
 
     private void UpdateItem()
     {

@@ -157,6 +157,8 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
+            if (x < 0 || y < 0 || x + blockWidth > width || y + blockHeight > height)
+                throw new ArgumentException("Texture rectangle is out of bounds");
             var r = new Color[blockWidth * blockHeight];
             for (int j = 0; j < blockHeight; j++)
                 for (int i = 0; i < blockWidth; i++)

@@ -66,6 +66,7 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; set; }
     }
 
     public interface IEventSystemHandler { }

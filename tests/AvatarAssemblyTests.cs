@@ -82,6 +82,21 @@ public class AvatarAssemblyTests : SceneTest
         Assert.Empty(Errors);
     }
 
+    /// <summary>Needs the AppendBone mend (a bone whose ancestors are not on the avatar threw) and the null-bone skip on removal.</summary>
+    [Fact]
+    public void MendedBoneWithNoPlacedAncestorIsLeftOutAndThePartStillComesOff()
+    {
+        Setup();
+        var prefab = scene.Prefab("loose", new[] { "DALRAZO/MHFSkin_G" }, "Hair");
+        var smr = prefab.transform.Find("loose_mesh").GetComponent<SkinnedMeshRenderer>();
+        smr.bones = smr.bones.Concat(new[] { Scene.Make("Loose", prefab.transform).transform }).ToArray();
+        var info = avatar.SetAvatarPart(scene.Part(AvatarGender.Male, "loose", prefab));
+        Assert.Equal(new[] { Bone("Head"), Bone("Hair"), null }, info.renderers[0].bones);
+        Assert.True(avatar.RemoveAvatarPart("loose"));
+        Assert.Null(Bone("Hair"));
+        Assert.Empty(Errors);
+    }
+
     [Fact]
     public void HairFollowsTheHatsHelmetType()
     {

@@ -42,5 +42,13 @@ public class CharacterListTests : SceneTest
         Assert.False(scene.Loader.uploadBtn.activeSelf);
         Assert.False(scene.Loader.editBtn.activeSelf);
         Assert.Empty(Errors);
+
+        File.Delete(Path.Combine(Folder, "image1.png"));
+        scene.ListScreen.SetActive(false);
+        scene.ListScreen.SetActive(true);
+        Host.Frame();
+        Assert.Equal(3, scene.ListScroll.Items.Count);
+        Assert.Equal(new[] { "Ann", "Bob", "" }, scene.Loader.LayoutRect.GetComponentsInChildren<Text>(true).Select(t => t.text));
+        Assert.Empty(Errors);
     }
 }

@@ -8,9 +8,10 @@ using Xunit;
 
 public class ColorTests : SceneTest
 {
-    static ColorListControl Swatches(string screen, string picker)
+    /// <summary>Under a parent, the list starts when the parent is activated.</summary>
+    static ColorListControl Swatches(string screen, string picker, Transform parent = null)
     {
-        var root = Scene.Ui(screen, null, 1, 1);
+        var root = Scene.Ui(screen, parent, 1, 1);
         root.SetActive(false);
         var list = Scene.Ui("List", Scene.Ui(picker, root.transform, 1, 1).transform, 1, 1);
         var control = Scene.Ui("Swatches", list.transform, 1, 1).AddComponent<ColorListControl>();
@@ -21,7 +22,7 @@ public class ColorTests : SceneTest
         control.ItemTemplate = swatch.AddComponent<ColorItem>();
         control.ItemTemplate.Unselected = Scene.Widget<Image>("Unselected", swatch.transform).gameObject;
         root.SetActive(true);
-        Host.Frame();
+        if (parent == null) Host.Frame();
         return control;
     }
 
@@ -61,20 +62,26 @@ public class ColorTests : SceneTest
         Assert.Empty(Errors);
     }
 
+    /// <summary>Needs the flag cleared in LateUpdate (the first list to update kept the build from the others).</summary>
     [Fact]
-    public void HairSwatchesAreRebuiltForTheOtherBodyTypeAndUnderwearSwatchesUseTheClothesColours()
+    public void ListsStartedTogetherAreAllFilledAndHairSwatchesAreRebuiltForTheOtherBodyType()
     {
         CurrentWhole.currentWhole = 0;
-        var hair = Swatches("Screen_HairStyle", "hairColorPicker");
+        var screens = Scene.Ui("Screens", null, 1, 1);
+        screens.SetActive(false);
+        var hair = Swatches("Screen_HairStyle", "hairColorPicker", screens.transform);
+        var underwear = Swatches("Screen_Underwear", "underwearColorPicker", screens.transform);
+        screens.SetActive(true);
+        Host.Frame();
         Assert.Equal(new Color(0.42352942f, 0.25490198f, 0.4392157f), Tints(hair)[0]);
+        Assert.Equal(new Color(0.7254902f, 0.3019608f, 0.3529412f), Tints(underwear)[2]);
         new GameObject("Gender").AddComponent<GenderParamHandler>().SetGenderFemale(false);
         Host.Frame();
         Assert.Equal(7, Tints(hair).Length);
         Assert.Equal(new Color(0.3529412f, 0.25490198f, 0.3372549f), Tints(hair)[0]);
+        Assert.Equal(10, Tints(underwear).Length);
         Assert.True(hair.ItemTemplate);
-        Object.DestroyImmediate(hair);
-        var underwear = Swatches("Screen_Underwear", "underwearColorPicker");
-        Assert.Equal(new Color(0.7254902f, 0.3019608f, 0.3529412f), Tints(underwear)[2]);
+        Assert.Equal(0, ColorListControl.update);
     }
 
     [Fact]
@@ -95,6 +102,7 @@ public class ColorTests : SceneTest
         Host.Frame();
         Assert.Equal(new[] { 0f, 1f, 1f }, new[] { picker.HueSlider.value, picker.SaturationSlider.value, picker.ValueSlider.value });
         Assert.Equal(new[] { Color.red }, raised);
+        Assert.Equal(new[] { 1f, 1f }, new[] { picker.SaturationGradient.material.GetFloat("_Value"), picker.ValueGradient.material.GetFloat("_Saturation") });
         Assert.Equal(new Color(0.2527f, 0.2527f, 0.2527f, 1f), material.GetColor("_MainColor"));
 
         picker.HueSlider.value = 0.5f;
@@ -147,10 +155,17 @@ public class ColorTests : SceneTest
 
         Input.touches = new[] { new Touch { position = new Vector2(90, 100), phase = TouchPhase.Moved } };
         Host.Frame();
+        control.sourceTex = new Texture2D(30, 40);
+        control.sourceTex.SetPixel(15, 30, Color.blue);
+        Input.touches = new[] { new Touch { position = new Vector2(250, 160), phase = TouchPhase.Moved } };
+        Host.Frame();
+        Assert.Equal(Color.blue, raised.Last());
+        Assert.Equal(new Vector3(250, 250, 0), control.pen.transform.position);
         control.OnPointerUp(new PointerEventData(null));
         Input.touches = new[] { new Touch { position = new Vector2(110, 60), phase = TouchPhase.Moved } };
         Host.Frame();
-        Assert.Single(raised);
+        Assert.Equal(2, raised.Count);
+        Assert.Empty(Errors);
     }
 
     [Fact]

@@ -74,10 +74,14 @@ public class EditWidgetTests : SceneTest
         show.part3 = new[] { inner[1], scene.Part(AvatarGender.Male, "socks", scene.Prefab("m_socks", new[] { "DALRAZO/MHFSkin_G" })) };
         show.part4 = new[] { inner[0] };
         var sample = Scene.Item("HairStyleSample0", styles.transform);
-        var follow = sample.gameObject.AddComponent<UpdateUnderwear>();
-        follow.ss = styles.Scroll;
-        follow.target = show.whole;
-        sample.gameObject.SetActive(true);
+        var other = Scene.Item("HairStyleSample1", styles.transform);
+        foreach (var item in new[] { sample, other })
+        {
+            var follow = item.gameObject.AddComponent<UpdateUnderwear>();
+            follow.ss = styles.Scroll;
+            follow.target = show.whole;
+            item.gameObject.SetActive(true);
+        }
         styles.gameObject.SetActive(true);
         Host.Frame();
         Assert.Equal(0, scene.Collector.GetParam("/Underwear/UnderwearIndex"));
@@ -98,6 +102,7 @@ public class EditWidgetTests : SceneTest
         Host.Frame();
         Assert.Equal(1, styles.Scroll.SelectedIndex);
         Assert.True(sample.Unselected.activeSelf && !sample.Selected.activeSelf);
+        Assert.True(other.Selected.activeSelf && !other.Unselected.activeSelf);
         Assert.True(styles.ColorPicker.activeSelf);
         Assert.Empty(Errors);
     }
@@ -127,6 +132,8 @@ public class EditWidgetTests : SceneTest
         Assert.Equal(0.4f, scene.Collector.GetParam("/Face/Other/ChinPos"));
         toggles[2].isOn = true;
         Assert.False(slider.gameObject.activeSelf);
+        toggles[1].isOn = true;
+        Assert.Equal(0.8f, slider.value);
         Assert.Empty(Errors);
     }
 }

@@ -67,6 +67,33 @@ public class FaceCustomizerTests : SceneTest
         Near(new Vector3(0, 0.005f, 0), brow.localPosition);
     }
 
+    /// <summary>Needs the mends for an empty controller slot (threw while building the tree) and for a missing bone with a coordinate bone (threw on every update).</summary>
+    [Fact]
+    public void MendedEmptyControllerSlotAndMissingBoneLeaveTheFaceWorking()
+    {
+        var scene = Build();
+        var profile = Scene.Profile();
+        var group = profile.RootEffector.Controllers[0].Effector;
+        group.Controllers.Insert(0, new FXLController());
+        var missing = ScriptableObject.CreateInstance<FXLEffector>();
+        missing.Name = "Gone_Up";
+        missing.Type = "bone";
+        missing.BoneName = "Gone";
+        missing.CoordsysBoneName = "$root";
+        group.Controllers[1].Effector.Controllers.Add(new FXLController { Effector = missing });
+        Object.DestroyImmediate(scene.Female.GetComponent<FaceCustomizer>());
+        var face = scene.Collector.FemaleCustomizer = scene.Female.gameObject.AddComponent<FaceCustomizer>();
+        face.FXLProfile = profile;
+        scene.Collector.ResetParams(true);
+        Assert.Equal(0f, scene.Collector.GetParam("/Face" + Path));
+        scene.Collector.SetParam("/Gender", AvatarGender.Female);
+
+        face.SetWeight(Path, 1f);
+        Host.Frame();
+        Near(new Vector3(0, 0.01f, 0), TransformUtility.FindTransformByName(scene.Female.transform, "Brow_L").localPosition);
+        Assert.Empty(Errors);
+    }
+
     [Fact]
     public void RootCoordsysMovesTheBoneAlongTheRootAxesThoughTheBoneIsTurned()
     {

@@ -179,7 +179,7 @@ public class ScreenTests : SceneTest
     }
 
     [Fact]
-    public void PhotoOnAndroidIsWrittenAndItsNameLogged()
+    public void PhotoOnAndroidIsWrittenToTheAlbumElsewhereToTheDataFolderAndItsNameLogged()
     {
         const string album = "/mnt/sdcard/DCIM/ARphoto";
         var created = new[] { album, "/mnt/sdcard/DCIM", "/mnt/sdcard" }.Where(d => !Directory.Exists(d)).ToArray();
@@ -194,6 +194,11 @@ public class ScreenTests : SceneTest
             var texture = new Texture2D(1, 1);
             Assert.True(texture.LoadImage(File.ReadAllBytes(file)));
             Assert.Equal(new[] { 640, 360 }, new[] { texture.width, texture.height });
+
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            photo.gameObject.SendMessage("OnClick");
+            Host.Frame();
+            Assert.True(texture.LoadImage(File.ReadAllBytes(Path.Combine(Folder, File.ReadAllLines(Path.Combine(Folder, "test.txt"))[1]))));
             Assert.Empty(Errors);
         }
         finally

@@ -128,10 +128,13 @@ public class ViewTests : SceneTest
         AvatarAssembler.showDetailShadow = true;
         var rotator = Rotator();
         var switcher = rotator.MainCamera.GetComponent<CameraPosSwitcher>();
+        Touch(TouchPhase.Began, 100);
         Pinch(TouchPhase.Began, 50);
         Pinch(TouchPhase.Moved, 80);
         Assert.Equal(1, switcher.curCamIndexNum());
         Assert.False(AvatarAssembler.showDetailShadow);
+        Touch(TouchPhase.Moved, 120, 20);
+        Assert.Equal(0, rotator.CharacterTransform.eulerAngles.y);
 
         Release(10);
         Touch(TouchPhase.Began, 100);

@@ -83,10 +83,14 @@ namespace DALRAZO
 				ValueSlider.value = m_colorVal;
 				m_ignoreCallback = false;
 
-				// The preview and the event are updated here, after the flag is cleared, because
-				// the suppressed callbacks skipped them. Listeners therefore get exactly one
-				// notification per assignment.
+				// The preview, the gradients and the event are updated here, after the flag is
+				// cleared, because the suppressed callbacks skipped them. Listeners therefore get
+				// exactly one notification per assignment.
 				ColorPreview.color = m_selectedColor;
+				SaturationGradient.material.SetFloat ("_Hue", m_colorHue);
+				SaturationGradient.material.SetFloat ("_Value", m_colorVal);
+				ValueGradient.material.SetFloat ("_Hue", m_colorHue);
+				ValueGradient.material.SetFloat ("_Saturation", m_colorSat);
 				m_onColorChanged.Invoke (m_selectedColor);
 			}
 		}
