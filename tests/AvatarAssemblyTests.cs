@@ -52,7 +52,7 @@ public class AvatarAssemblyTests : SceneTest
     }
 
     [Fact]
-    public void MendedChildLoopCountsTheFirstChildOfAnAppendedBone()
+    public void ChildLoopCountsTheFirstChildOfAnAppendedBone()
     {
         Setup();
         avatar.SetAvatarPart(PartOf(1));
@@ -63,7 +63,7 @@ public class AvatarAssemblyTests : SceneTest
     int Count(string bone) => avatar.avatarInfo.BoneRefCounts_Val[avatar.avatarInfo.BoneRefCounts_Key.IndexOf(Bone(bone).gameObject)];
 
     [Fact]
-    public void MendedBoneCountsKeepABoneThatAnotherWornPartUses()
+    public void BoneCountsKeepABoneThatAnotherWornPartUses()
     {
         Setup();
         var arm = scene.Part(AvatarGender.Male, "arm", scene.Prefab("arm", new[] { "DALRAZO/MHFSkin_G" }, "Shared", "OnlyA"));
@@ -82,9 +82,9 @@ public class AvatarAssemblyTests : SceneTest
         Assert.Empty(Errors);
     }
 
-    /// <summary>Needs the AppendBone mend (a bone whose ancestors are not on the avatar threw) and the null-bone skip on removal.</summary>
+    /// <summary>A bone whose ancestors are not on the avatar must not throw: it is left null in the renderer, and removal skips it.</summary>
     [Fact]
-    public void MendedBoneWithNoPlacedAncestorIsLeftOutAndThePartStillComesOff()
+    public void BoneWithNoPlacedAncestorIsLeftOutAndThePartStillComesOff()
     {
         Setup();
         var prefab = scene.Prefab("loose", new[] { "DALRAZO/MHFSkin_G" }, "Hair");
@@ -112,7 +112,7 @@ public class AvatarAssemblyTests : SceneTest
         Assert.Empty(Errors);
     }
 
-    /// <summary>Needs the UpdateHairSubType mend (without it the hair is rebuilt until the stack overflows).</summary>
+    /// <summary>A hat type beyond HairPrefabs must not rebuild the hair again and again until the stack overflows.</summary>
     [Fact]
     public void HelmetTypeBeyondHairPrefabsGivesHairVariantZero()
     {

@@ -67,9 +67,9 @@ public class FaceCustomizerTests : SceneTest
         Near(new Vector3(0, 0.005f, 0), brow.localPosition);
     }
 
-    /// <summary>Needs the mends for an empty controller slot (threw while building the tree) and for a missing bone with a coordinate bone (threw on every update).</summary>
+    /// <summary>An empty controller slot must not throw while the tree is built, nor a missing bone with a coordinate bone on every update.</summary>
     [Fact]
-    public void MendedEmptyControllerSlotAndMissingBoneLeaveTheFaceWorking()
+    public void EmptyControllerSlotAndMissingBoneLeaveTheFaceWorking()
     {
         var scene = Build();
         var profile = Scene.Profile();

@@ -79,7 +79,7 @@ public class ParameterCollectorTests : SceneTest
     }
 
     [Fact]
-    public void MendedResetReturnsTheFaceToTheProfileDefaults()
+    public void ResetReturnsTheFaceToTheProfileDefaults()
     {
         var scene = Build();
         var c = scene.Collector;

@@ -33,7 +33,7 @@ public class UtilityTests : SceneTest
     }
 
     [Fact]
-    public void MendedQuatTInverseUndoesARotatedTranslation()
+    public void QuatTInverseUndoesARotatedTranslation()
     {
         var p = QuatT.FromEulerAngles(new Vector3(0, 90, 0), new Vector3(1, 2, 3));
         var v = new Vector3(4, 5, 6);
@@ -54,7 +54,7 @@ public class UtilityTests : SceneTest
     }
 
     [Fact]
-    public void MendedIgnoreCaseSearchFindsAGrandchild()
+    public void IgnoreCaseSearchFindsAGrandchild()
     {
         var root = new GameObject("Root").transform;
         var grandchild = Scene.Make("Brow_L", Scene.Make("Head", root).transform).transform;
