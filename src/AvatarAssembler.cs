@@ -98,7 +98,7 @@ public class AvatarAssembler : MonoBehaviour
             HashSet<GameObject> released = new HashSet<GameObject>();
             foreach (GameObject go in partInfo.gameObjects)
             {
-                SkinnedMeshRenderer renderer = (SkinnedMeshRenderer)go.GetComponent<SkinnedMeshRenderer>();
+                SkinnedMeshRenderer renderer = go.GetComponent<SkinnedMeshRenderer>();
                 foreach (Transform bone in renderer.bones)
                 {
                     // Bones outside the count table were never appended, so they must not be

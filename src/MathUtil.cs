@@ -31,7 +31,7 @@ public static class MathUtil
         // Picks the largest diagonal term so S stays away from zero.
         if (tr > 0)
         {
-            S = (float)Mathf.Sqrt(tr + 1f);
+            S = Mathf.Sqrt(tr + 1f);
             invS = 0.5f / S;
             qx = (m.m21 - m.m12) * invS;
             qy = (m.m02 - m.m20) * invS;
@@ -40,7 +40,7 @@ public static class MathUtil
         }
         else if ((m.m00 >= m.m11) && (m.m00 >= m.m22))
         {
-            S = (float)Mathf.Sqrt(m.m00 - m.m11 - m.m22 + 1f);
+            S = Mathf.Sqrt(m.m00 - m.m11 - m.m22 + 1f);
             invS = 0.5f / S;
             qx = S * 0.5f;
             qy = (m.m10 + m.m01) * invS;
@@ -49,7 +49,7 @@ public static class MathUtil
         }
         else if ((m.m11 >= m.m00) && (m.m11 >= m.m22))
         {
-            S = (float)Mathf.Sqrt(m.m11 - m.m22 - m.m00 + 1f);
+            S = Mathf.Sqrt(m.m11 - m.m22 - m.m00 + 1f);
             invS = 0.5f / S;
 
             qx = (m.m01 + m.m10) * invS;
@@ -59,7 +59,7 @@ public static class MathUtil
         }
         else if ((m.m22 >= m.m00) && (m.m22 >= m.m11))
         {
-            S = (float)Mathf.Sqrt(m.m22 - m.m00 - m.m11 + 1f);
+            S = Mathf.Sqrt(m.m22 - m.m00 - m.m11 + 1f);
             invS = 0.5f / S;
             qx = (m.m02 + m.m20) * invS;
             qy = (m.m12 + m.m21) * invS;
@@ -86,18 +86,18 @@ public static class MathUtil
 
         // Clamped because rounding can push the argument slightly beyond [-1,1] and make Asin
         // return NaN.
-        v.y = (float)Mathf.Asin((float)Mathf.Max(-1, Mathf.Min(1, -(q.x * q.z - q.w * q.y) * 2)));
+        v.y = Mathf.Asin(Mathf.Max(-1, Mathf.Min(1, -(q.x * q.z - q.w * q.y) * 2)));
 
         // Near ±90° pitch X and Z are coupled, so X is fixed at 0 and Z absorbs the turn.
         if (Mathf.Abs(Mathf.Abs(v.y) - (Mathf.PI * 0.5f)) < 0.01f)
         {
             v.x = 0;
-            v.z = (float)Mathf.Atan2(-2 * (q.x * q.y - q.w * q.z), 1 - (sqx + sqz) * 2);
+            v.z = Mathf.Atan2(-2 * (q.x * q.y - q.w * q.z), 1 - (sqx + sqz) * 2);
         }
         else
         {
-            v.x = (float)Mathf.Atan2((q.y * q.z + q.w * q.x) * 2, 1 - (sqx + sqy) * 2);
-            v.z = (float)Mathf.Atan2((q.x * q.y + q.w * q.z) * 2, 1 - (sqz + sqy) * 2);
+            v.x = Mathf.Atan2((q.y * q.z + q.w * q.x) * 2, 1 - (sqx + sqy) * 2);
+            v.z = Mathf.Atan2((q.x * q.y + q.w * q.z) * 2, 1 - (sqz + sqy) * 2);
         }
         return v;
     }

@@ -281,7 +281,7 @@ public class ParameterCollector : MonoBehaviour
         {
             if (part.PartName == param.AvatarPart)
             {
-                Avatar.SetAvatarPart(part.PartList[(int)index]);
+                Avatar.SetAvatarPart(part.PartList[index]);
                 break;
             }
         }
@@ -294,7 +294,7 @@ public class ParameterCollector : MonoBehaviour
                 // take that part off the avatar.
                 if (index < set.SetList.Length)
                 {
-                    foreach (var pair in set.SetList[(int)index].Parts)
+                    foreach (var pair in set.SetList[index].Parts)
                     {  
                          if(pair.Prefab == null)
                          {

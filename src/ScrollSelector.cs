@@ -213,7 +213,7 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
         // minus currentCenter to that value plus its width, with both edges excluded. Example:
         // with currentCenter 50, the first item (left 0, width 100) covers -50 to 50, so a tap at
         // local x 10 hits it.
-        Vector2 localPos = (Vector2)((transform as RectTransform).worldToLocalMatrix.MultiplyPoint(position));
+        Vector2 localPos = (transform as RectTransform).worldToLocalMatrix.MultiplyPoint(position);
 
         Debug.Log("DEVIL : ----->GetPointingIndex : localPos.X = " + localPos.x);
         Debug.Log("DEVIL : ----->GetPointingIndex : position.X = " + position.x);

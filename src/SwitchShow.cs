@@ -25,7 +25,7 @@ public class SwitchShow : MonoBehaviour {
 		// parent; the template itself is not added to the list.
 		for(int index = 0; index < 2; index++)
 		{
-			GameObject itemInstance = UnityEngine.Object.Instantiate(ItemTemplate.gameObject) as GameObject;
+			GameObject itemInstance = UnityEngine.Object.Instantiate(ItemTemplate.gameObject);
 			itemInstance.name = ItemTemplate.gameObject.name + index.ToString();
 			(itemInstance.transform as RectTransform).SetParent(itemParent);
 			

@@ -33,7 +33,7 @@ public class Takephoto : MonoBehaviour {
 		
 		// Waiting for the end of the frame lets ReadPixels copy a fully rendered frame.
 		yield return new WaitForEndOfFrame ();
-		Texture2D texture = new Texture2D ((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+		Texture2D texture = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
 		
 		texture.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
 		//保存为png

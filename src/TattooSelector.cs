@@ -25,7 +25,7 @@ public class TattooSelector : MonoBehaviour {
         for(int index = 0; index < tattooList.Tattoos.Length;index++)
         {
             var tattoo = tattooList.Tattoos[index];
-            GameObject itemInstance = UnityEngine.Object.Instantiate(ItemTemplate) as GameObject;
+            GameObject itemInstance = UnityEngine.Object.Instantiate(ItemTemplate);
             itemInstance.name = ItemTemplate.gameObject.name + index.ToString();
             (itemInstance.transform as RectTransform).SetParent(itemParent);
 
