@@ -178,7 +178,7 @@ public class AvatarAssembler : MonoBehaviour
         Debug.Log("Avatar SetAvatarPart : " + asset.Part);
         int hairID = 0;
 
-        object obj;
+        GameObject instance;
 
         if (asset.Part == "hair")
         {
@@ -198,16 +198,15 @@ public class AvatarAssembler : MonoBehaviour
                 hairID = helmetType;
             }
 
-            obj = Instantiate(asset.HairPrefabs[hairID]);
+            instance = Instantiate(asset.HairPrefabs[hairID]);
         }
         else
         {
-            obj = Instantiate(asset.Prefab);
+            instance = Instantiate(asset.Prefab);
         }
 
-        GameObject prefab = obj as GameObject;
         // These renderer arrays feed receiveShadowsOnNear for body, face and hair.
-        SkinnedMeshRenderer[] skinnedMeshRenderArray = prefab.GetComponentsInChildren<SkinnedMeshRenderer>();
+        SkinnedMeshRenderer[] skinnedMeshRenderArray = instance.GetComponentsInChildren<SkinnedMeshRenderer>();
 
         if (asset.Part == "body")
         {
@@ -287,7 +286,7 @@ public class AvatarAssembler : MonoBehaviour
         avatarInfo.AddPart(asset.Part, info);
 
         // Only the instance's leftover objects go; renderers and bones were moved out above.
-        DestroyImmediate((UnityEngine.Object)obj);
+        DestroyImmediate(instance);
 
         // A new hat may require a different hair variant.
         this.UpdateHairSubType();

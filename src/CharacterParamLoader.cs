@@ -136,7 +136,7 @@ public class CharacterParamLoader : MonoBehaviour
         // With three saves there is no new row, and with none only i = 0 is built.
         for (int i = PageStartIndex; i < PageCharCount && i <= allCharDocs.Length; i++)
         {
-            var newElement = null as GameObject;
+            GameObject newElement;
             if (i == allCharDocs.Length)
             {
                 newElement = Instantiate(ButtonTemplate);

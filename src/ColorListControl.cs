@@ -95,8 +95,7 @@ public class ColorListControl : MonoBehaviour
     /// </summary>
     void onToggleSelected(bool check)
     {
-        IEnumerable<Toggle> toggles1 = tg.ActiveToggles();
-        foreach (var toggle in toggles1)
+        foreach (var toggle in tg.ActiveToggles())
         {
             if (toggle.isOn)
                 m_onColorChanged.Invoke(toggle.GetComponent<ColorItem>().color);

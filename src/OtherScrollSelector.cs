@@ -64,8 +64,7 @@ public class OtherScrollSelector : Selectable, IPointerDownHandler, IPointerUpHa
     // Dragging left (smaller x) moves the content centre right, so the delta is start minus
     // current.
     var delta = startDragX - localPos.x;
-    var targetCenter = startDragCenter + delta;
-    currentCenter = targetCenter;
+    currentCenter = startDragCenter + delta;
     dragLastCenter = currentCenter;
 
     // Starting at totalWidth means a pointer beyond every centre by more than the strip length

@@ -108,8 +108,7 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
         // Moving the pointer left raises currentCenter, which shifts the row left. For example,
         // starting at center 50 and dragging 70 units left gives 120.
         float diffMouseX = startDragX - mouseX;
-        float tempDragCenter = startDragCenter + diffMouseX;
-        currentCenter = tempDragCenter;
+        currentCenter = startDragCenter + diffMouseX;
         dragLastCenter = currentCenter;
 
         // Calculate the current index

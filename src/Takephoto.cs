@@ -45,8 +45,7 @@ public class Takephoto : MonoBehaviour {
 		Destroy (texture);
 		
 		//图片名称
-		DateTime time = new DateTime();
-		time = System.DateTime.Now;
+		DateTime time = DateTime.Now;
 		
 		// Builds the name from the day, hour, minute and second, two digits each; for example, day
 		// 5 at 14:03:09 gives image05140309.png.
