@@ -69,12 +69,12 @@ public class AvatarAssembler : MonoBehaviour
         {
             // Local position, scale and rotation are saved before reparenting and written back
             // afterwards, so the bone keeps the pose it had relative to its parent.
-            Vector3 size = boneToAdd.localPosition;
-            Vector3 lossyScale = boneToAdd.localScale;
+            Vector3 position = boneToAdd.localPosition;
+            Vector3 scale = boneToAdd.localScale;
             Quaternion rotation = boneToAdd.localRotation;
             boneToAdd.parent = head;
-            boneToAdd.localPosition = size;
-            boneToAdd.localScale = lossyScale;
+            boneToAdd.localPosition = position;
+            boneToAdd.localScale = scale;
             boneToAdd.localRotation = rotation;
             // Counts only happen for bones moved here, so bones already in the hierarchy get no
             // reference from this call.
