@@ -8,7 +8,7 @@ public class CharSelectAction : MonoBehaviour {
 	public GameObject show;
 	public GameObject show_not;
 	public char[] temp;
-	public static int currenrIndex;
+	public static int currentIndex;
 	public CharacterParamLoader cpl;
 	// Use this for initialization
 	void Start () {
@@ -23,7 +23,7 @@ public class CharSelectAction : MonoBehaviour {
 		// Parse throws.
 		string[] names = gameObject.transform.name.Split (temp);
 
-		currenrIndex	= int.Parse (names [2]);
+		currentIndex	= int.Parse (names [2]);
 		ss.SelectIndex (int.Parse(names[2]),true);
 	}
 

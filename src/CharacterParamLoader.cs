@@ -33,7 +33,7 @@ public class CharacterParamLoader : MonoBehaviour
     public Text texttext;
 
     /// <summary>
-    /// allCharDocs, allCharFiles and shotFiles are parallel arrays. ReloadLoadCharacters fills them
+    /// allCharDocs, allCharFiles and shotFiles are parallel arrays. ReloadCharacters fills them
     /// together, so one index picks the same character in all three.
     /// </summary>
     XmlDocument[] allCharDocs;
@@ -69,7 +69,7 @@ public class CharacterParamLoader : MonoBehaviour
     /// </summary>
     private static int PageCharCount = 3;
 
-    private void ReloadLoadCharacters()
+    private void ReloadCharacters()
     {
         // The files are sorted by path, so the first three in that order are loaded. Any further
         // files are ignored.
@@ -120,7 +120,7 @@ public class CharacterParamLoader : MonoBehaviour
         ParamCollector.Initialize();
         ParamCollector.ResetParams(true);
 
-        this.ReloadLoadCharacters();
+        this.ReloadCharacters();
 
         // Rows are spread evenly from the top edge downwards. For example, a 500-high layout with
         // 100-high rows gives totalRange 400 and intervalY 200, so rows 0, 1 and 2 sit at y = 200,
@@ -130,7 +130,7 @@ public class CharacterParamLoader : MonoBehaviour
         float intervalY = totalRange / (PageCharCount - 1);
         //“新捏人”按钮的数量变化
         texttext.text = allCharDocs.Length.ToString();
-        Transform temp = ItemTemplate.transform.parent;
+        Transform itemParent = ItemTemplate.transform.parent;
         // Saved rows use indices below allCharDocs.Length, and the row at exactly that index is
         // the new-character row. With two saves, i = 0 and 1 are saved rows and 2 is the new row.
         // With three saves there is no new row, and with none only i = 0 is built.
@@ -170,9 +170,9 @@ public class CharacterParamLoader : MonoBehaviour
                 int maxIdx = -1;
                 foreach (var file in allCharFiles)
                 {
-                    string file1 = System.IO.Path.GetFileNameWithoutExtension(file);
-                    string szNum1 = (file1).Substring("character".Length);
-                    if (!int.TryParse(szNum1, out var num)) continue;
+                    string fileName = System.IO.Path.GetFileNameWithoutExtension(file);
+                    string numberText = fileName.Substring("character".Length);
+                    if (!int.TryParse(numberText, out var num)) continue;
                     if (num > maxIdx) maxIdx = num;
                 }
                 // The target file and index are set now, when the list is built, so a new
@@ -182,7 +182,7 @@ public class CharacterParamLoader : MonoBehaviour
                 ParamCollector.currentShotFile = System.IO.Path.Combine(Application.persistentDataPath, "image" + i + ".png");
                 var mObj = Instantiate(newItemTemplate.gameObject);
                 mObj.name = ItemTemplate.gameObject.name + i;
-                (mObj.transform as RectTransform).SetParent(temp);
+                (mObj.transform as RectTransform).SetParent(itemParent);
                 var item = mObj.GetComponent<ScrollSelectorItem>();
                 item.gameObject.SetActive(true);
                 Scroll.Items.Add(mObj.GetComponent<ScrollSelectorItem>());
@@ -200,7 +200,7 @@ public class CharacterParamLoader : MonoBehaviour
                 int idx = i;
                 var mObj = Instantiate(ItemTemplate.gameObject);
                 mObj.name = ItemTemplate.gameObject.name + i;
-                (mObj.transform as RectTransform).SetParent(temp);
+                (mObj.transform as RectTransform).SetParent(itemParent);
                 var item = mObj.GetComponent<ScrollSelectorItem>();
 
                 // Thumbnails are read as image{idx}.png from persistentDataPath. The directory is
@@ -223,10 +223,10 @@ public class CharacterParamLoader : MonoBehaviour
                 }
                
                 Image[] images = item.GetComponentsInChildren<Image>(true);
-                foreach (var i1 in images)
+                foreach (var icon in images)
                 {
-                    if (i1.gameObject.name == "AvatarIcon") {
-                        i1.sprite = Sprite.Create(texture, new Rect(x, 0, width, width), new Vector2(80 / texture.width, 80 / texture.height), 100);
+                    if (icon.gameObject.name == "AvatarIcon") {
+                        icon.sprite = Sprite.Create(texture, new Rect(x, 0, width, width), new Vector2(80 / texture.width, 80 / texture.height), 100);
                         Debug.Log(x + "\twwwwwwwwww\t" + width);
                     }
                     
@@ -273,7 +273,7 @@ public class CharacterParamLoader : MonoBehaviour
     public void OnIndexChanged(int index)
     {
        
-        Debug.Log(CharSelectAction.currenrIndex + "\tCharSelectAction.currenrIndex");
+        Debug.Log(CharSelectAction.currentIndex + "\tCharSelectAction.currentIndex");
         currentIndex = index;
         if (index < this.allCharDocs.Length)
         {

@@ -122,10 +122,10 @@ public class ColorListControl : MonoBehaviour
     /// </summary>
     void UpdateItem()
     {
-        Transform temp = ItemTemplate.transform.parent;
-        for (int i = 0; i < temp.childCount; i++)
-            if (temp.GetChild(i).name == ItemTemplate.gameObject.name + 11)
-                Destroy(temp.GetChild(i).gameObject);
+        Transform itemParent = ItemTemplate.transform.parent;
+        for (int i = 0; i < itemParent.childCount; i++)
+            if (itemParent.GetChild(i).name == ItemTemplate.gameObject.name + 11)
+                Destroy(itemParent.GetChild(i).gameObject);
         if (CurrentWhole.currentWhole == 0)
         {
             // Eye colours are chosen by the grandparent's name.
@@ -135,7 +135,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_Eye[i];
@@ -151,7 +151,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_MaleHair[i];
@@ -167,7 +167,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_Clothes[i];
@@ -185,7 +185,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_Eye[i];
@@ -200,7 +200,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_FemaleHair[i];
@@ -216,7 +216,7 @@ public class ColorListControl : MonoBehaviour
                 {
                     var mObj = Instantiate(ItemTemplate.gameObject);
                     mObj.name = ItemTemplate.gameObject.name + 11;
-                    (mObj.transform as RectTransform).SetParent(temp);
+                    (mObj.transform as RectTransform).SetParent(itemParent);
                     mObj.transform.localScale = Vector3.one;
                     var item = mObj.GetComponent<ColorItem>();
                     item.color = colorArrayValue_Clothes[i];

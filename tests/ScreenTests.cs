@@ -106,7 +106,7 @@ public class ScreenTests : SceneTest
         action.temp = new[] { '_' };
         action.showTarget();
         Assert.Equal(2, scroll.SelectedIndex);
-        Assert.Equal(2, CharSelectAction.currenrIndex);
+        Assert.Equal(2, CharSelectAction.currentIndex);
         Assert.True(scroll.Items[2].Selected.activeSelf);
     }
 
