@@ -31,7 +31,7 @@ public class ColorTextureControl : Selectable, IPointerDownHandler, IPointerUpHa
 		// Sampling runs each frame between pointer down and pointer up, not only on pointer
 		// events.
 		if ( dragging)
-			updataColor ();
+			updateColor ();
 	
 	}
 	public override void OnPointerDown (PointerEventData eventData)
@@ -66,7 +66,7 @@ public class ColorTextureControl : Selectable, IPointerDownHandler, IPointerUpHa
 		dragging = false;
 
 	}
-	void  updataColor() 
+	void  updateColor() 
 	{
 		float x = colorImage.rectTransform.rect.width; ////图片的宽高
 		Vector3 posInImage;
@@ -90,19 +90,19 @@ public class ColorTextureControl : Selectable, IPointerDownHandler, IPointerUpHa
 			   
 			// Touch position is scaled from the image rect to texture pixels; for example x=150 in
 			// a 300-wide rect over a 512-wide texture reads column 256.
-			int pointRow = Mathf.FloorToInt(posInImage.x/colorImage.rectTransform.rect.width * sourceTex.width);
+			int pixelX = Mathf.FloorToInt(posInImage.x/colorImage.rectTransform.rect.width * sourceTex.width);
 			// Above the rect the row is held at the texture's top; the branch below then reads a
 			// fixed row.
-			int pointLine = Mathf.Min(Mathf.FloorToInt(posInImage.y/colorImage.rectTransform.rect.height * sourceTex.height), sourceTex.height - 1);
-			Color[] colors = sourceTex.GetPixels(pointRow, pointLine, 1, 1);
+			int pixelY = Mathf.Min(Mathf.FloorToInt(posInImage.y/colorImage.rectTransform.rect.height * sourceTex.height), sourceTex.height - 1);
+			Color[] colors = sourceTex.GetPixels(pixelX, pixelY, 1, 1);
 			icon.color = colors[0];
 			// When the touch is above the rect height, the colour is taken from a fixed row
 			// instead, and the pen is pinned to a fixed height rather than following the finger.
 			if(posInImage.y>=colorImage.rectTransform.rect.height )
 			{
-				pointRow = Mathf.FloorToInt(posInImage.x/colorImage.rectTransform.rect.width * sourceTex.width);
-				pointLine = Mathf.FloorToInt(colorImage.rectTransform.rect.height/2 -20);
-				colors = sourceTex.GetPixels(pointRow, pointLine, 1, 1);
+				pixelX = Mathf.FloorToInt(posInImage.x/colorImage.rectTransform.rect.width * sourceTex.width);
+				pixelY = Mathf.FloorToInt(colorImage.rectTransform.rect.height/2 -20);
+				colors = sourceTex.GetPixels(pixelX, pixelY, 1, 1);
 				icon.color = colors[0];
 				pen.transform.position = new Vector3(Input.GetTouch(0).position.x, colorImage.rectTransform.rect.height/2+200, 0);
 			}

@@ -51,7 +51,7 @@ public class FaceWeightSwitcher : MonoBehaviour
 	public void OnToggleChanged(bool val, int index)
 	{
 		var tog = WeightToggles[index];
-		bool ignoreToggle = false;
+		bool showSlider = false;
 		if (val)
 		{
 			currentIndex = -1;
@@ -67,12 +67,12 @@ public class FaceWeightSwitcher : MonoBehaviour
 				// Chin weights are stored halved, so the slider shows them doubled.
 				WeightSlider.value = (float)ParamCollector.GetParam("/Face" + path) * (path.Equals("/Other/ChinPos") || path.Equals("/Other/ChinHeight") ? 2 : 1);
 
-				ignoreToggle = true;
+				showSlider = true;
 			}
 			currentIndex = index;
 		}
 		// The slider shows only when a toggle with a weight path is on in a group.
-		WeightSlider.gameObject.SetActive(tog.group != null && tog.group.AnyTogglesOn() && ignoreToggle);
+		WeightSlider.gameObject.SetActive(tog.group != null && tog.group.AnyTogglesOn() && showSlider);
 	}
 
 	public void OnWeightChanged(float val)

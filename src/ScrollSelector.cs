@@ -250,7 +250,7 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
         return -1;
     }
 
-    private int DoubleCheckPointingIndex(PointerEventData Data) 
+    private int DoubleCheckPointingIndex(PointerEventData eventData) 
     {
         int maxCount = 10;
 
@@ -260,17 +260,17 @@ public class ScrollSelector : Selectable, IPointerDownHandler, IPointerUpHandler
             // "ItemSample9" and returns the number that matches. This expects items to carry those
             // names and the hit object to sit two levels below its item; anything else returns -1.
             // The current raycast is the press on pointer down and the release on pointer up.
-            GameObject Temp = Data.pointerCurrentRaycast.gameObject;
+            GameObject hitObject = eventData.pointerCurrentRaycast.gameObject;
 
-            if (Temp != null && Temp.transform.parent != null && Temp.transform.parent.parent != null)
+            if (hitObject != null && hitObject.transform.parent != null && hitObject.transform.parent.parent != null)
             {
                 for (int i = 0; i < maxCount; i++)
                 {
                     string ItemName = "ItemSample" + i;
 
-                    Debug.Log("DEVIL : DoubleCheckPointingIndex" + Temp.transform.parent.parent.gameObject.name);
+                    Debug.Log("DEVIL : DoubleCheckPointingIndex" + hitObject.transform.parent.parent.gameObject.name);
 
-                    if (Temp.transform.parent.parent.gameObject.name == ItemName)
+                    if (hitObject.transform.parent.parent.gameObject.name == ItemName)
                     {
                         return i;
                     }
