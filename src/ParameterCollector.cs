@@ -16,7 +16,7 @@ public class ParameterCollector : MonoBehaviour
         {
             Param param = new Param();
             param.Pattern = pattern;
-            if (!PlanePathRegex.IsMatch(param.Pattern))
+            if (!PlainPathRegex.IsMatch(param.Pattern))
                 param.Regex = new Regex(param.Pattern);
             param.Default = defValue;
             param.Type = type;
@@ -87,7 +87,7 @@ public class ParameterCollector : MonoBehaviour
     public string currentParamFile;
     public int currentParamIndex;
     public string currentShotFile;
-    public static Regex PlanePathRegex = new Regex(@"^(/[0-9A-Za-z_]+)+$");
+    public static Regex PlainPathRegex = new Regex(@"^(/[0-9A-Za-z_]+)+$");
     public enum ParamType
     {
         Name,
@@ -534,14 +534,14 @@ public class ParameterCollector : MonoBehaviour
         if ((AvatarGender)GetParam("/Gender") == AvatarGender.Female)
             genderStr = "1";
 
-        // The int Random.Range overload excludes its upper bound, so Index is 0..9 and the "> 9"
-        // branch is never taken.
-        int Index = (int)UnityEngine.Random.Range(0, 10);
-        string CDGirlIndex = string.Empty;
-        if (Index > 9)
-            CDGirlIndex = Index.ToString();
+        // The int Random.Range overload excludes its upper bound, so presetIndex is 0..9 and the
+        // "> 9" branch is never taken.
+        int presetIndex = UnityEngine.Random.Range(0, 10);
+        string presetNumber = string.Empty;
+        if (presetIndex > 9)
+            presetNumber = presetIndex.ToString();
         else
-            CDGirlIndex = "0" + Index.ToString();
+            presetNumber = "0" + presetIndex.ToString();
 
 
         string faceIndex  = GetParam("/Face/FaceIndex").ToString();
@@ -549,7 +549,7 @@ public class ParameterCollector : MonoBehaviour
         string skin = GetParam("/Skin/Melanin").ToString();
         string xmlfile = string.Empty;
         string fileName = "preSetChar";
-            fileName += genderStr + faceIndex + CDGirlIndex;
+            fileName += genderStr + faceIndex + presetNumber;
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
