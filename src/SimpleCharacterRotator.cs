@@ -38,7 +38,7 @@ public class SimpleCharacterRotator : MonoBehaviour
     /// Scratch value holding the absolute gap between TargetYAngle and the current yaw, recomputed
     /// on each pass of the unwrap loop in the drag branch.
     /// </summary>
-    private float AngelContinousTick;
+    private float AngleGap;
 
     public SkinnedMeshRenderer SMR;
 
@@ -193,26 +193,26 @@ public class SimpleCharacterRotator : MonoBehaviour
                 // The drag delta is divided by the screen width capped at 720, then multiplied by
                 // -CharRotateSpeed. For example, 7.2 px on a 1080-wide screen gives 7.2 / 720 =
                 // 0.01, and 0.01 × -3000 = -30 degrees, so a rightward drag gives a negative turn.
-                float rotationAmout = 0;
+                float rotationAmount = 0;
                 Vector2 deltaPos = Input.GetTouch(0).deltaPosition;
                 oldPosition1 = Input.GetTouch(0).position;
                 float curwidth = Screen.width;
                 curwidth = Mathf.Min(720, curwidth);
                 deltaPos /= curwidth;
-                rotationAmout = (deltaPos.x * -CharRotateSpeed);
+                rotationAmount = (deltaPos.x * -CharRotateSpeed);
 
                 // The per-frame step is clamped to ±80 degrees before it is added to the target.
                 if (CharacterTransform!=null)
                 {
 
                     //旋转速度限制
-                    if (rotationAmout > 80)
+                    if (rotationAmount > 80)
                     {   //限制横向速度
-                        rotationAmout = 80;
+                        rotationAmount = 80;
                     }
-                    else if (rotationAmout < -80)
+                    else if (rotationAmount < -80)
                     {   //限制横向速度
-                        rotationAmout = -80;
+                        rotationAmount = -80;
                     }
 
 
@@ -226,8 +226,8 @@ public class SimpleCharacterRotator : MonoBehaviour
                         // turns until it is within 150 degrees of the current yaw. For example,
                         // target 350 and yaw 10 give a gap of 340, the target becomes -10, and the
                         // gap is 20.
-                        AngelContinousTick = Mathf.Abs(TargetYAngle - charYAngle);
-                        if (AngelContinousTick > 150f)
+                        AngleGap = Mathf.Abs(TargetYAngle - charYAngle);
+                        if (AngleGap > 150f)
                         {
                             if (TargetYAngle > charYAngle)
                             {
@@ -246,7 +246,7 @@ public class SimpleCharacterRotator : MonoBehaviour
                     }
                     // After the step is added, the target is kept within 150 degrees on either
                     // side of the current yaw.
-                    TargetYAngle += rotationAmout;
+                    TargetYAngle += rotationAmount;
 
 
                     //两边旋转限制
