@@ -153,7 +153,7 @@ public class CharacterParamLoader : MonoBehaviour
             localPos.x = (ButtonTemplate.transform as RectTransform).localPosition.x;
 
             rect.localPosition = localPos;
-            rect.localScale = new Vector3(1, 1, 1);
+            rect.localScale = Vector3.one;
 
             var text = newElement.GetComponentsInChildren<Text>(true)[0];
             // Index 1 is the second Image found in the prefab's children, inactive ones included.

@@ -197,7 +197,7 @@ public class OtherScrollSelector : Selectable, IPointerDownHandler, IPointerUpHa
       var item = Items[i].transform as RectTransform;
       // Reset the scale before measuring, otherwise a size falloff from an earlier frame would
       // shrink the recorded widths.
-      item.localScale = new Vector3(1, 1, 1);
+      item.localScale = Vector3.one;
 
       item.GetLocalCorners(corners);
       // corners order:
