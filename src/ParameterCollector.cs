@@ -443,10 +443,10 @@ public class ParameterCollector : MonoBehaviour
         urlData += "&skin_color=" + ((int)(float.Parse(GetParam("/Skin/Melanin").ToString()) * 100)).ToString();
         // Any of these lookups throws if its path is missing or holds a different type, because
         // the value is unboxed or parsed directly.
-        urlData += "&hair_color=" + Snippets00002.ColorToDecString((Color)GetParam("/Hair/HairColor"));
-        urlData += "&inner_color=" + Snippets00002.ColorToDecString((Color)GetParam("/Underwear/UnderwearColor"));
+        urlData += "&hair_color=" + ColorStringUtil.ColorToDecString((Color)GetParam("/Hair/HairColor"));
+        urlData += "&inner_color=" + ColorStringUtil.ColorToDecString((Color)GetParam("/Underwear/UnderwearColor"));
         urlData += "&eye_ball=" + ((int)(float.Parse(GetParam("/Face/Eye/EyeballSize").ToString()) * 50)).ToString();
-        urlData += "&eye_color=" + Snippets00002.ColorToDecString((Color)GetParam("/Face/Eye/EyeColor"));
+        urlData += "&eye_color=" + ColorStringUtil.ColorToDecString((Color)GetParam("/Face/Eye/EyeColor"));
 
         // The tattoo id is offset by 19000, plus 10000 more when not male. For example, tattoo
         // index 2 is sent as 19002 for a male and 29002 for a female.
@@ -458,7 +458,7 @@ public class ParameterCollector : MonoBehaviour
         }
         urlData += "&face_tattoo_index=" + faceTattooIndex.ToString();
 
-        urlData += "&face_tattoo_color=" + Snippets00002.ColorToDecString((Color)GetParam("/Face/Eye/EyeColor"));
+        urlData += "&face_tattoo_color=" + ColorStringUtil.ColorToDecString((Color)GetParam("/Face/Eye/EyeColor"));
         urlData += "&facial_info_new=46";
         urlData += "|" + ((int)(float.Parse(GetParam("/Face/Brow/mei_nei_shangxia").ToString()) * 1000)).ToString();
         urlData += "|" + ((int)(float.Parse(GetParam("/Face/Brow/mei_nei_zuoyou").ToString()) * 1000)).ToString();

@@ -65,8 +65,8 @@ public class UtilityTests : SceneTest
     public void ColorsBecomeHexAndDecimalStrings()
     {
         var color = new Color(1f, 0.5f, 0f);
-        Assert.Equal("FF7F00", Snippets00002.ColorToHexString(color));
-        Assert.Equal("16744192", Snippets00002.ColorToDecString(color));
+        Assert.Equal("FF7F00", ColorStringUtil.ColorToHexString(color));
+        Assert.Equal("16744192", ColorStringUtil.ColorToDecString(color));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class Snippets00002 {
+public class ColorStringUtil {
 		static char[] hexDigits = {
 			'0', '1', '2', '3', '4', '5', '6', '7',
 			'8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };
