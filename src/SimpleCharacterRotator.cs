@@ -113,13 +113,13 @@ public class SimpleCharacterRotator : MonoBehaviour
 
             // Builds a pointer event at the touch position and raycasts only MainCanvas; any hit
             // returns, so scrolling a list does not rotate the character.
-            PointerEventData a_pd = new PointerEventData(EventSystem.current);
+            PointerEventData pointerData = new PointerEventData(EventSystem.current);
             
-            a_pd.position = Input.GetTouch(0).position;
+            pointerData.position = Input.GetTouch(0).position;
             var _graphicRay = MainCanvas.GetComponent<GraphicRaycaster>();
             List<RaycastResult> _results = new List<RaycastResult>();
             
-            _graphicRay.Raycast(a_pd, _results);
+            _graphicRay.Raycast(pointerData, _results);
             _isClickOnGUI = _results.Count>0;
             if (_isClickOnGUI) return;
 
