@@ -192,7 +192,7 @@ public class CharacterFlowTests : SceneTest
     }
 
     [Fact]
-    public void Mend6_NewCharacterSavedThroughConfirmShowsItsThumbnailWhenTheListReopens()
+    public void NewCharacterSavedThroughConfirmShowsItsThumbnailWhenTheListReopens()
     {
         var scene = Build();
         Row(scene, 0).onClick.Invoke();

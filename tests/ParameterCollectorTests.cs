@@ -201,7 +201,7 @@ public class ParameterCollectorTests : SceneTest
     }
 
     [Fact]
-    public void Mend4_ArmorSetIndexOneAppliesWholebodySetOne()
+    public void ArmorSetIndexOneAppliesWholebodySetOne()
     {
         var scene = Female();
         scene.Collector.SetParam("/ArmorSetIndex", 1);
